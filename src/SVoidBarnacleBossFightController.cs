@@ -68,6 +68,7 @@ namespace SVoidBarnacle
 			if (NetworkServer.active)
 			{
 				DirectorCore.instance.TrySpawnObject(Utils.DirectorSpawn(Addressables.LoadAssetAsync<InteractableSpawnCard>("RoR2/Base/PortalShop/iscShopPortal.asset").WaitForCompletion(), DirectorPlacementRule.PlacementMode.Direct, new Vector3(0f, 6f, 0f), TeamIndex.Monster, 0f, float.PositiveInfinity, false));
+				DirectorCore.instance.TrySpawnObject(Utils.DirectorSpawn(Prefabs.portalOut, DirectorPlacementRule.PlacementMode.Direct, new Vector3(0f, 6f, 20f), TeamIndex.Monster, 0f, float.PositiveInfinity, false));
 				for (int i = 0; i < Run.instance.participatingPlayerCount; i++)
 				{
 					PickupIndex pickupIndex = PickupIndex.none;
