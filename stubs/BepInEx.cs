@@ -31,8 +31,7 @@ namespace BepInEx
     {
         public enum DependencyFlags
         {
-            HardDependency = 1,
-            SoftDependency = 2
+            HardDependency = 1
         }
 
         public BepInDependency(string DependencyGUID, DependencyFlags Flags = DependencyFlags.HardDependency)
@@ -73,7 +72,6 @@ namespace BepInEx.Configuration
     public sealed class ConfigEntry<T> : ConfigEntryBase
     {
         public T Value { get; set; }
-        public T DefaultValue { get; internal set; }
         internal override string Text => ConfigFile.Write(Value);
     }
 
@@ -113,7 +111,7 @@ namespace BepInEx.Configuration
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, ConfigDescription configDescription = null)
         {
-            var entry = new ConfigEntry<T> { section = section, key = key, description = configDescription?.Description, DefaultValue = defaultValue, Value = defaultValue };
+            var entry = new ConfigEntry<T> { section = section, key = key, description = configDescription?.Description, Value = defaultValue };
             if (stored.TryGetValue((section, key), out string text))
             {
                 try

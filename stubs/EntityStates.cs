@@ -13,11 +13,6 @@ namespace EntityStates
     {
         Any,
         Skill,
-        PrioritySkill,
-        Pain,
-        Stun,
-        Frozen,
-        Vehicle,
         Death
     }
 
@@ -41,7 +36,6 @@ namespace EntityStates
         public GameObject gameObject => outer.gameObject;
         public Transform transform => outer.transform;
         public CharacterBody characterBody => outer.GetComponent<CharacterBody>();
-        public HealthComponent healthComponent => outer.GetComponent<HealthComponent>();
         public CharacterMotor characterMotor => outer.GetComponent<CharacterMotor>();
         public CharacterDirection characterDirection => outer.GetComponent<CharacterDirection>();
         public ModelLocator modelLocator => outer.GetComponent<ModelLocator>();
@@ -82,7 +76,6 @@ namespace EntityStates
     {
         protected float damageStat;
         protected float attackSpeedStat = 1f;
-        protected float critStat;
 
         public override void OnEnter()
         {
@@ -91,7 +84,6 @@ namespace EntityStates
             {
                 damageStat = characterBody.damage;
                 attackSpeedStat = characterBody.attackSpeed > 0f ? characterBody.attackSpeed : 1f;
-                critStat = characterBody.crit;
             }
         }
 

@@ -129,10 +129,6 @@ namespace RoR2
         public readonly int value;
         public PickupIndex(int value) { this.value = value; }
         public static readonly PickupIndex none = new PickupIndex(-1);
-        public static bool operator ==(PickupIndex a, PickupIndex b) => a.value == b.value;
-        public static bool operator !=(PickupIndex a, PickupIndex b) => a.value != b.value;
-        public override bool Equals(object obj) => obj is PickupIndex other && other.value == value;
-        public override int GetHashCode() => value;
         public override string ToString()
         {
             int index = value;
@@ -206,17 +202,13 @@ namespace RoR2
         public bool crit;
         public float procCoefficient = 1f;
         public DamageType damageType;
-        public DamageColorIndex damageColorIndex;
         public bool rejected;
     }
 
     public class DamageReport
     {
         public DamageInfo damageInfo;
-        public HealthComponent victim;
         public CharacterBody victimBody;
-        public CharacterMaster victimMaster;
-        public GameObject attacker;
     }
 
     public static class GlobalEventManager
@@ -340,7 +332,7 @@ namespace RoR2
         private void Die(DamageInfo damageInfo)
         {
             health = 0f;
-            GlobalEventManager.OnCharacterDeath(new DamageReport { damageInfo = damageInfo, victim = this, victimBody = body, victimMaster = body.master, attacker = damageInfo.attacker });
+            GlobalEventManager.OnCharacterDeath(new DamageReport { damageInfo = damageInfo, victimBody = body });
             DeathRewards rewards = GetComponent<DeathRewards>();
             CharacterBody killer = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null;
             if (rewards && killer && killer.master)
@@ -406,7 +398,6 @@ namespace RoR2
         [Serializable]
         public struct RendererInfo
         {
-            public Renderer renderer;
             public Material defaultMaterial;
         }
 
@@ -415,8 +406,6 @@ namespace RoR2
 
     public class PrintController : MonoBehaviour
     {
-        public float printTime;
-        public bool disableWhenFinished;
     }
 
     public class ObjectScaleCurve : MonoBehaviour
@@ -448,10 +437,7 @@ namespace RoR2
     {
         public enum DamageModifier
         {
-            Normal,
-            SniperTarget,
-            Weak,
-            Barrier
+            Normal
         }
 
         public HealthComponent healthComponent;
@@ -561,7 +547,7 @@ namespace RoR2
     public class GenericSkill : MonoBehaviour
     {
         [SerializeField] private SkillFamily _skillFamily;
-        public int stock;
+        private int stock;
         private float rechargeStopwatch;
 
         public SkillFamily skillFamily => _skillFamily;
@@ -865,8 +851,6 @@ namespace RoR2
         public struct SpawnResult
         {
             public GameObject spawnedInstance;
-            public DirectorSpawnRequest spawnRequest;
-            public bool success;
         }
 
         public GameObject prefab;
@@ -874,8 +858,7 @@ namespace RoR2
 
         internal virtual SpawnResult Spawn(Vector3 position, Quaternion rotation, DirectorSpawnRequest request)
         {
-            GameObject instance = UnityEngine.Object.Instantiate(prefab, position, rotation);
-            return new SpawnResult { spawnedInstance = instance, spawnRequest = request, success = instance };
+            return new SpawnResult { spawnedInstance = UnityEngine.Object.Instantiate(prefab, position, rotation) };
         }
     }
 
@@ -976,7 +959,6 @@ namespace RoR2
         public struct SpawnInfo
         {
             public SpawnCard spawnCard;
-            public Transform explicitSpawnPosition;
         }
 
         public bool spawnOnStart;
@@ -991,8 +973,7 @@ namespace RoR2
             CombatSquad squad = GetComponent<CombatSquad>();
             foreach (SpawnInfo spawn in spawns)
             {
-                Vector3 position = spawn.explicitSpawnPosition ? spawn.explicitSpawnPosition.position : transform.position;
-                var request = new DirectorSpawnRequest(spawn.spawnCard, new DirectorPlacementRule { position = position }, Run.instance.stageRng)
+                var request = new DirectorSpawnRequest(spawn.spawnCard, new DirectorPlacementRule { position = transform.position }, Run.instance.stageRng)
                 {
                     teamIndexOverride = TeamIndex.Monster,
                     ignoreTeamMemberLimit = true,
@@ -1200,10 +1181,10 @@ namespace RoR2.CharacterAI
 {
     public class AISkillDriver : MonoBehaviour
     {
-        public enum ButtonPressType { Hold, Abstain, TapContinuous }
-        public enum TargetType { CurrentEnemy, NearestFriendlyInSkillRange, CurrentLeader, Custom }
-        public enum MovementType { Stop, ChaseMoveTarget, StrafeMovetarget, FleeMoveTarget }
-        public enum AimType { None, AtMoveTarget, AtCurrentEnemy, MoveDirection }
+        public enum ButtonPressType { Hold, Abstain }
+        public enum TargetType { CurrentEnemy }
+        public enum MovementType { Stop }
+        public enum AimType { None, AtMoveTarget }
 
         public string customName;
         public SkillSlot skillSlot = SkillSlot.None;
