@@ -57,8 +57,8 @@ namespace SVoidBarnacle
 		}
 
 		/// <summary>
-		/// Server only. Spawns the shop portal at the centre, then one item per participating
-		/// player.
+		/// Server only. Spawns the shop portal at the centre and the exit portal beside it, then one
+		/// item per participating player.
 		/// </summary>
 		private void SpawnPickups()
 		{

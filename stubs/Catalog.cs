@@ -302,7 +302,6 @@ namespace RoR2
         private static GameObject Bullet(string name)
         {
             GameObject bullet = Bomb(name, 30f, 5f, 3f);
-            bullet.GetComponent<ProjectileSimple>().lifetime = 5f;
             bullet.AddComponent<SphereCollider>();
             bullet.AddComponent<ProjectileTargetComponent>();
             bullet.AddComponent<ProjectileDirectionalTargetFinder>().lookRange = 60f;

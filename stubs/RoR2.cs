@@ -546,7 +546,10 @@ namespace RoR2
     /// </summary>
     public class GenericSkill : MonoBehaviour
     {
+        // Set through reflection, as the plug-in does.
+#pragma warning disable CS0649
         [SerializeField] private SkillFamily _skillFamily;
+#pragma warning restore CS0649
         private int stock;
         private float rechargeStopwatch;
 
