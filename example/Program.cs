@@ -148,14 +148,19 @@ internal static class Program
             // a kind, then counted.
             string key = "spawned " + group.Key.Replace("(Clone)", "");
             skillCounts[key] = (skillCounts.TryGetValue(key, out int spawns) ? spawns : 0) + group.Count();
-            if (spawns >= 3 && !first.GetComponent<CharacterBody>() && !first.GetComponent<GenericInteraction>() && !first.GetComponent<PickupDropletController>())
+            bool always = first.GetComponent<CharacterBody>() || first.GetComponent<GenericInteraction>() || first.GetComponent<PickupDropletController>();
+            if (spawns >= 3 && !always)
             {
                 continue;
             }
-            string detail = spawns < 3 && spawns + group.Count() >= 3 ? " (further ones counted at the end)" : "";
+            string detail = !always && spawns + group.Count() >= 3 ? " (further ones counted at the end)" : "";
             if (first.GetComponent<BossGroup>())
             {
                 detail += $" (encounter \"{first.GetComponent<BossGroup>().bestObservedName}\")";
+            }
+            else if (first.GetComponent<CharacterBody>()?.master)
+            {
+                detail += $" (master {first.GetComponent<CharacterBody>().master.name}, team {first.GetComponent<TeamComponent>().teamIndex})";
             }
             else if (first.GetComponent<PickupDropletController>())
             {
