@@ -31,10 +31,10 @@ namespace SVoidBarnacle.Tests
             return new GameObject("BepInEx_Manager").AddComponent<MainPlugin>();
         }
 
-        internal static Run StartRun(int players, bool ownExpansion = true)
+        internal static Run StartRun(int players, bool dlc1 = true, bool ownExpansion = true)
         {
-            ExpansionDef dlc1 = Addressables.LoadAssetAsync<ExpansionDef>("RoR2/DLC1/Common/DLC1.asset").WaitForCompletion();
-            return ownExpansion ? Run.StartRun(players, dlc1, Prefabs.expansionDef) : Run.StartRun(players, dlc1);
+            ExpansionDef dlc1Def = Addressables.LoadAssetAsync<ExpansionDef>("RoR2/DLC1/Common/DLC1.asset").WaitForCompletion();
+            return Run.StartRun(players, new[] { dlc1 ? dlc1Def : null, ownExpansion ? Prefabs.expansionDef : null }.Where(e => e).ToArray());
         }
 
         // Plays stages, as the teleporter does, until the portal appears, and takes it.

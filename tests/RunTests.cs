@@ -25,11 +25,14 @@ namespace SVoidBarnacle.Tests
             run.AdvanceStage(run.nextStageScene);
             Assert.False(PortalStands);
 
-            run = Game.StartRun(1, ownExpansion: false);
-            run.AdvanceStage(run.nextStageScene);
-            run.AdvanceStage(run.nextStageScene);
-            Assert.Equal(2, run.stageClearCount);
-            Assert.False(PortalStands);
+            foreach (bool dlc1 in new[] { false, true })
+            {
+                run = Game.StartRun(1, dlc1, ownExpansion: !dlc1);
+                run.AdvanceStage(run.nextStageScene);
+                run.AdvanceStage(run.nextStageScene);
+                Assert.Equal(2, run.stageClearCount);
+                Assert.False(PortalStands);
+            }
         }
 
         [Fact]
@@ -87,6 +90,7 @@ namespace SVoidBarnacle.Tests
             Assert.Equal(boss.healthComponent.fullHealth, boss.healthComponent.health);
             var objectives = InstanceTracker.GetInstancesList<GenericObjectiveProvider>();
             Assert.Equal(8, objectives.Count);
+            Assert.DoesNotContain(Game.Bodies("VoidTowerBody"), t => t.HasBuff(RoR2Content.Buffs.Immune));
             Assert.All(objectives, o => Assert.Equal(("Destroy Void Tower", 8f), (o.objectiveToken, o.transform.position.y)));
             Assert.Equal(4, Game.Bodies("VoidBarnacleBody").Length);
             Host.Run(8f);
