@@ -45,14 +45,16 @@ namespace SVoidBarnacle.Tests
             Game.Load();
             Game.StartRun(2);
             CharacterBody boss = Game.Spawn(Prefabs.SBarnacleSpawnCard, Vector3.zero);
-            // The test enters the skill's state itself, so the AI is taken away.
+            // The test uses the skill itself, so the AI is taken away.
             Object.DestroyImmediate(boss.master.GetComponent<RoR2.CharacterAI.BaseAI>());
             EntityStateMachine weapon = Game.Machine(boss, "Weapon");
             CharacterBody near = Game.Player(0), far = Game.Player(1);
             far.transform.position = new Vector3(0f, 0f, 400f);
 
-            weapon.SetNextState(new Secondary());
             Host.Step();
+            Assert.True(boss.skillLocator.secondary.ExecuteIfReady());
+            Host.Step();
+            Assert.IsType<Secondary>(weapon.state);
             GameObject target = Game.Spawned("OrbTargetRef").Single();
             Assert.Equal(near.transform.position, target.transform.position);
             Host.Run(12f);
