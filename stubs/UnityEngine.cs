@@ -778,12 +778,7 @@ namespace UnityEngine
     {
         internal static GameObject Clone(GameObject original, Vector3? position, Quaternion? rotation)
         {
-            var map = new Dictionary<Object, Object>();
-            GameObject copy = CopyTree(original, map);
-            foreach (KeyValuePair<Object, Object> pair in map.Where(p => p.Key is Component).ToList())
-            {
-                CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
-            }
+            GameObject copy = Copy(original);
             copy.name = original.name + "(Clone)";
             copy.transform.localPosition = position ?? original.transform.position;
             copy.transform.localRotation = rotation ?? original.transform.rotation;
@@ -794,14 +789,20 @@ namespace UnityEngine
         // PrefabAPI's clone: a renamed copy that stays a prefab.
         internal static GameObject ClonePrefab(GameObject original, string name)
         {
+            GameObject copy = Copy(original);
+            copy.name = name;
+            copy.transform.SetParent(Host.PrefabHolder.transform, false);
+            return copy;
+        }
+
+        private static GameObject Copy(GameObject original)
+        {
             var map = new Dictionary<Object, Object>();
             GameObject copy = CopyTree(original, map);
             foreach (KeyValuePair<Object, Object> pair in map.Where(p => p.Key is Component).ToList())
             {
                 CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
             }
-            copy.name = name;
-            copy.transform.SetParent(Host.PrefabHolder.transform, false);
             return copy;
         }
 
