@@ -2,6 +2,7 @@ using RoR2;
 using EntityStates;
 using UnityEngine;
 using RoR2.Projectile;
+using UnityEngine.Networking;
 
 namespace SVoidBarnacle
 {
@@ -21,7 +22,11 @@ namespace SVoidBarnacle
             fireProjectileInfo.owner = base.gameObject;
             fireProjectileInfo.damage = damageStat;
             fireProjectileInfo.crit = base.characterBody.RollCrit();
-            ProjectileManager.instance.FireProjectile(fireProjectileInfo);
+            // Only the server fires the bomb, so each peer's death state does not add its own.
+            if (NetworkServer.active)
+            {
+                ProjectileManager.instance.FireProjectile(fireProjectileInfo);
+            }
             // The bomb is fired before base.OnEnter runs.
             base.OnEnter();
         }

@@ -2,6 +2,7 @@ using System.Linq;
 using RoR2;
 using RoR2.Projectile;
 using UnityEngine;
+using UnityEngine.Networking;
 using Xunit;
 
 namespace SVoidBarnacle.Tests
@@ -147,6 +148,21 @@ namespace SVoidBarnacle.Tests
             SceneDef next = Run.instance.nextStageScene;
             Game.Interactable("Leave Void Hive").GetComponent<SceneExitController>().Begin();
             Assert.Same(next, Stage.instance.sceneDef);
+
+            // Off the server the death state fires no bomb of its own.
+            boss = Game.Spawn(Prefabs.SBarnacleSpawnCard, Vector3.zero);
+            NetworkServer.active = false;
+            try
+            {
+                Game.Machine(boss, "Body").SetNextState(new DeathState());
+                Host.Step();
+                Assert.IsType<DeathState>(Game.Machine(boss, "Body").state);
+                Assert.Empty(Game.Spawned("SBarnacleBossDeathProjectile"));
+            }
+            finally
+            {
+                NetworkServer.active = true;
+            }
         }
 
         [Fact]
