@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.Networking;
 
 namespace SVoidBarnacle
 {
@@ -27,7 +28,8 @@ namespace SVoidBarnacle
         public override void OnEnter()
         {
             base.OnEnter();
-            this.duration = baseDuration / attackSpeedStat;
+            // The state lasts at least spawnDelay, so a high attack speed cannot end it unspawned.
+            this.duration = Math.Max(baseDuration / attackSpeedStat, spawnDelay);
             this.childLocator = GetModelChildLocator();
 
             if (childLocator)
@@ -59,7 +61,8 @@ namespace SVoidBarnacle
         {
             base.FixedUpdate();
 
-            if (fixedAge >= spawnDelay && spawn)
+            // Only the server spawns the larvae.
+            if (fixedAge >= spawnDelay && spawn && NetworkServer.active)
             {
                 // The flag is cleared before spawning, so the spawn happens only once per entry.
                 spawn = false;

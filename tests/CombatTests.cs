@@ -85,7 +85,8 @@ namespace SVoidBarnacle.Tests
         [Fact]
         public void SpecialIsPickedOnlyAtOrBelowThreeQuartersHealthAndSpawnsLarvae()
         {
-            Game.Load();
+            // At this attack speed the special's own length would fall below its spawn delay.
+            Game.Load(("Base Attack Speed", "1.5"));
             Game.StartRun(2);
             CharacterBody boss = Game.Spawn(Prefabs.SBarnacleSpawnCard, Vector3.zero);
             EntityStateMachine weapon = Game.Machine(boss, "Weapon");
