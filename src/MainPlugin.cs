@@ -241,6 +241,7 @@ namespace SVoidBarnacle
                 skillDef = skillDef,
                 viewableNode = new ViewablesCatalog.Node(skillDef.skillNameToken, false, null)
             };
+            ContentAddition.AddSkillFamily(primaryTarget);
 
 
 

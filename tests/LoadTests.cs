@@ -31,7 +31,7 @@ namespace SVoidBarnacle.Tests
             Assert.Equal(new[] { "SuperVoidBarnacleBody", "BeegInfestorBody", "VoidTowerBody" }, Names("Body"));
             Assert.Equal(new[] { "SuperVoidBarnacleMaster", "BeegInfestorMaster", "MiniBarnacleMaster", "VoidTowerMaster" }, Names("Master"));
             Assert.Equal(4, ContentAddition.added["SkillDef"].Count);
-            Assert.Equal(3, ContentAddition.added["SkillFamily"].Count);
+            Assert.Equal(4, ContentAddition.added["SkillFamily"].Count);
             Assert.Equal(new[] { "DeathState", "FixedInfest", "Secondary", "Utility", "Special", "CharacterMain" }, Names("EntityState"));
             Assert.Equal(new[] { "SBarnacleBossDeathProjectile", "VoidTowerDeathProjectile", "SBarnacleBossPrimaryProjectile", "MiniBarnacleProjectile", "SBarnacleBossAcidPoolProjectile" }, Names("Projectile"));
             Assert.Equal(new[] { "SBarnacleBossDeathEffect", "SBarnacleBossPrimaryMuzzleEffect", "SBarnacleBossOrbEffect", "SBarnacleBossSpawnEffect" }, Names("Effect"));
