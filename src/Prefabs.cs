@@ -306,7 +306,7 @@ namespace SVoidBarnacle
             //SBarnacleBossAcidPoolProjectile
             SBarnacleBossAcidPoolProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Beetle/BeetleQueenAcid.prefab").WaitForCompletion(), "SBarnacleBossAcidPoolProjectile");
             SBarnacleBossAcidPoolProjectile.transform.localScale = Vector3.one * 2.5f;
-            SBarnacleBossAcidPoolProjectile.transform.localRotation = new Quaternion(270, 0, 0, 0);
+            SBarnacleBossAcidPoolProjectile.transform.localRotation = Quaternion.Euler(270f, 0f, 0f);
 
             // Inactive children are included, and every child is then activated, including ones
             // the source prefab had disabled.
