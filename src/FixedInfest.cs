@@ -15,15 +15,16 @@ namespace SVoidBarnacle
 			stopwatch += Time.fixedDeltaTime;
 			if (targetTransform && characterMotor)
 			{
-				Vector3 vector = targetTransform.position - base.transform.position;
-				Vector3 vector2 = characterMotor.velocity;
+				Vector3 toTarget = targetTransform.position - base.transform.position;
+				Vector3 velocity = characterMotor.velocity;
 				// Turns velocity toward the target by at most velocityTurnRate degrees per second,
 				// converted to radians.
-				vector2 = Vector3.RotateTowards(vector2, vector, Infest.velocityTurnRate * Time.fixedDeltaTime * 0.017453292f, 0f);
-				characterMotor.velocity = vector2;
+				velocity = Vector3.RotateTowards(velocity, toTarget, Infest.velocityTurnRate * Time.fixedDeltaTime * Mathf.Deg2Rad, 0f);
+				characterMotor.velocity = velocity;
 				// The overlap attack fires only on the server.
-				if (NetworkServer.active && attack.Fire(null))
+				if (NetworkServer.active)
 				{
+					attack.Fire(null);
 				}
 			}
 			if (characterDirection)
