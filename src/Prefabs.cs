@@ -189,10 +189,10 @@ namespace SVoidBarnacle
                 }
             }
             portalIn = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<InteractableSpawnCard>("RoR2/Base/PortalGoldshores/iscGoldshoresPortal.asset").WaitForCompletion());
-            ((SpawnCard)portalIn).prefab = SBarnacleBossPortalIn;
+            portalIn.prefab = SBarnacleBossPortalIn;
 
             portalOut = UnityEngine.Object.Instantiate(Addressables.LoadAssetAsync<InteractableSpawnCard>("RoR2/Base/PortalGoldshores/iscGoldshoresPortal.asset").WaitForCompletion());
-            ((SpawnCard)portalOut).prefab = SBarnacleBossPortalOut;
+            portalOut.prefab = SBarnacleBossPortalOut;
 
             //SBarnacleBossDeathProjectile stuff
             SBarnacleBossDeathProjectileGhost = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidMegaCrab/VoidMegaCrabDeathBombGhost.prefab").WaitForCompletion(), "SBarnacleBossDeathProjectileGhost");
@@ -200,7 +200,7 @@ namespace SVoidBarnacle
             SBarnacleBossDeathProjectileGhost.transform.localScale = Vector3.one * 80f;
 
             SBarnacleBossDeathProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidMegaCrab/VoidMegaCrabDeathBombProjectile.prefab").WaitForCompletion(), "SBarnacleBossDeathProjectile");
-            (SBarnacleBossDeathProjectile.GetComponent<ProjectileImpactExplosion>() as ProjectileExplosion).blastRadius = 80f;
+            SBarnacleBossDeathProjectile.GetComponent<ProjectileImpactExplosion>().blastRadius = 80f;
             ProjectileController component4 = SBarnacleBossDeathProjectile.GetComponent<ProjectileController>();
             component4.ghostPrefab = SBarnacleBossDeathProjectileGhost;
             SBarnacleBossDeathProjectile.AddComponent<PullNearbyButBetter>();
@@ -287,7 +287,7 @@ namespace SVoidBarnacle
             ParticleSystemRenderer[] component3 = SBarnacleBossPrimaryMuzzleEffect.GetComponentsInChildren<ParticleSystemRenderer>();
             for (int i = 0; i < component3.Length; i++)
             {
-                if ((bool)component3[i] && (bool)component3[i].gameObject)
+                if (component3[i] && component3[i].gameObject)
                 {
                     // Every particle renderer child is scaled the same, keeping the muzzle flash
                     // in proportion.

@@ -11,7 +11,7 @@ namespace SVoidBarnacle
 
         void Start()
         {
-            MeshFilter filter = GetComponent(typeof(MeshFilter)) as MeshFilter;
+            MeshFilter filter = GetComponent<MeshFilter>();
             if (filter != null)
             {
                 // filter.mesh gives this object its own copy of the mesh, so the shared asset is

@@ -105,7 +105,7 @@ namespace SVoidBarnacle
 						vector = Vector3.left;
 						break;
 					}
-					PickupDropletController.CreatePickupDroplet(pickupIndex, new Vector3(0f, 5f, 0f), vector * (float)UnityEngine.Random.Range(120, 340));
+					PickupDropletController.CreatePickupDroplet(pickupIndex, new Vector3(0f, 5f, 0f), vector * UnityEngine.Random.Range(120, 340));
 				}
 			}
 		}
