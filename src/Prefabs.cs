@@ -101,21 +101,21 @@ namespace SVoidBarnacle
             encounter.spawns[0].spawnCard = SBarnacleSpawnCard;
 
             //Camera prefab
-            GameObject gameObject2 = new GameObject("ForcedCamera");
+            GameObject cameraObject = new GameObject("ForcedCamera");
             // Pitched 30° down from 110 up and 125 back, the sight line reaches the encounter's
             // ground level about 110 / tan 30° ≈ 190 ahead, roughly 65 past the origin.
-            gameObject2.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
-            gameObject2.transform.SetParent(SBarnacleBossEncounter.transform);
+            cameraObject.transform.rotation = Quaternion.Euler(30f, 0f, 0f);
+            cameraObject.transform.SetParent(SBarnacleBossEncounter.transform);
             // Set after parenting so the offset is local to the encounter and follows wherever the
             // encounter is placed.
-            gameObject2.transform.localPosition = new Vector3(0, 110, -125);
-            ForcedCamera forcedCamera = gameObject2.AddComponent<ForcedCamera>();
+            cameraObject.transform.localPosition = new Vector3(0, 110, -125);
+            ForcedCamera forcedCamera = cameraObject.AddComponent<ForcedCamera>();
             forcedCamera.allowUserHud = false;
             forcedCamera.allowUserLook = false;
             forcedCamera.entryLerpDuration = 1f;
             forcedCamera.exitLerpDuration = 1f;
             forcedCamera.fovOverride = -1f;
-            DestroyOnTimer destroyOnTimer = gameObject2.AddComponent<DestroyOnTimer>();
+            DestroyOnTimer destroyOnTimer = cameraObject.AddComponent<DestroyOnTimer>();
             // The camera object is removed 5.2 s after it comes alive, so the fixed intro view
             // cannot outlast that, including its 1 s entry lerp.
             destroyOnTimer.duration = 5.2f;
@@ -139,22 +139,22 @@ namespace SVoidBarnacle
             goldshoresPortalSceneExitController.useRunNextStageScene = false;
             goldshoresPortalSceneExitController.destinationScene = Addressables.LoadAssetAsync<SceneDef>("RoR2/DLC1/itmoon/itmoon.asset").WaitForCompletion();
 
-            MeshRenderer[] component = SBarnacleBossPortalIn.GetComponentsInChildren<MeshRenderer>();
-            for (int i = 0; i < component.Length; i++)
+            MeshRenderer[] portalInRenderers = SBarnacleBossPortalIn.GetComponentsInChildren<MeshRenderer>();
+            for (int i = 0; i < portalInRenderers.Length; i++)
             {
-                if (component[i].gameObject)
+                if (portalInRenderers[i].gameObject)
                 {
                     // Children are matched by name. If the source portal renames "Donut" or
                     // "Quad", its material swap is skipped without error.
-                    if (component[i].gameObject.name == "Donut")
+                    if (portalInRenderers[i].gameObject.name == "Donut")
                     {
-                        component[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/CloverVoid/matCloverVoidRing.mat").WaitForCompletion();
+                        portalInRenderers[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/CloverVoid/matCloverVoidRing.mat").WaitForCompletion();
                     }
 
-                    if (component[i].gameObject.name == "Quad")
+                    if (portalInRenderers[i].gameObject.name == "Quad")
                     {
-                        component[i].gameObject.transform.localScale = Vector3.one * 10f;
-                        component[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/VoidSurvivor/matVoidSurvivorLightningCorrupted.mat").WaitForCompletion();
+                        portalInRenderers[i].gameObject.transform.localScale = Vector3.one * 10f;
+                        portalInRenderers[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/VoidSurvivor/matVoidSurvivorLightningCorrupted.mat").WaitForCompletion();
                     }
                 }
             }
@@ -171,20 +171,20 @@ namespace SVoidBarnacle
 
             // Same swap as the entry portal; keep both loops in step so the two portals look
             // alike.
-            MeshRenderer[] component2 = SBarnacleBossPortalOut.GetComponentsInChildren<MeshRenderer>();
-            for (int i = 0; i < component2.Length; i++)
+            MeshRenderer[] portalOutRenderers = SBarnacleBossPortalOut.GetComponentsInChildren<MeshRenderer>();
+            for (int i = 0; i < portalOutRenderers.Length; i++)
             {
-                if (component2[i].gameObject)
+                if (portalOutRenderers[i].gameObject)
                 {
-                    if (component2[i].gameObject.name == "Donut")
+                    if (portalOutRenderers[i].gameObject.name == "Donut")
                     {
-                        component2[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/CloverVoid/matCloverVoidRing.mat").WaitForCompletion();
+                        portalOutRenderers[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/CloverVoid/matCloverVoidRing.mat").WaitForCompletion();
                     }
 
-                    if (component2[i].gameObject.name == "Quad")
+                    if (portalOutRenderers[i].gameObject.name == "Quad")
                     {
-                        component2[i].gameObject.transform.localScale = Vector3.one * 10f;
-                        component2[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/VoidSurvivor/matVoidSurvivorLightningCorrupted.mat").WaitForCompletion();
+                        portalOutRenderers[i].gameObject.transform.localScale = Vector3.one * 10f;
+                        portalOutRenderers[i].material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/VoidSurvivor/matVoidSurvivorLightningCorrupted.mat").WaitForCompletion();
                     }
                 }
             }
@@ -201,19 +201,19 @@ namespace SVoidBarnacle
 
             SBarnacleBossDeathProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidMegaCrab/VoidMegaCrabDeathBombProjectile.prefab").WaitForCompletion(), "SBarnacleBossDeathProjectile");
             SBarnacleBossDeathProjectile.GetComponent<ProjectileImpactExplosion>().blastRadius = 80f;
-            ProjectileController component4 = SBarnacleBossDeathProjectile.GetComponent<ProjectileController>();
-            component4.ghostPrefab = SBarnacleBossDeathProjectileGhost;
+            ProjectileController deathProjectileController = SBarnacleBossDeathProjectile.GetComponent<ProjectileController>();
+            deathProjectileController.ghostPrefab = SBarnacleBossDeathProjectileGhost;
             SBarnacleBossDeathProjectile.AddComponent<PullNearbyButBetter>();
             ContentAddition.AddProjectile(SBarnacleBossDeathProjectile);
 
             //SBarnacleBossTowerDeath stuff
             VoidTowerDeathProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidJailer/VoidJailerDeathBombProjectile.prefab").WaitForCompletion(), "VoidTowerDeathProjectile");
-            ProjectileSimple component5 = VoidTowerDeathProjectile.GetComponent<ProjectileSimple>();
+            ProjectileSimple towerProjectileSimple = VoidTowerDeathProjectile.GetComponent<ProjectileSimple>();
             // At 16 units/s for a 7 s lifetime the bomb travels at most 112 units; it turns up to
             // 720°/s, two full turns a second.
-            component5.desiredForwardSpeed = 16f;
-            var component6 = VoidTowerDeathProjectile.GetComponent<ProjectileImpactExplosion>();
-            component6.lifetime = 7f;
+            towerProjectileSimple.desiredForwardSpeed = 16f;
+            var towerImpactExplosion = VoidTowerDeathProjectile.GetComponent<ProjectileImpactExplosion>();
+            towerImpactExplosion.lifetime = 7f;
             // The sphere finder is swapped for a directional one. With no target loss, a lock is
             // kept once made.
             UnityEngine.Object.Destroy(VoidTowerDeathProjectile.GetComponent<ProjectileSphereTargetFinder>());
@@ -221,8 +221,8 @@ namespace SVoidBarnacle
             targetFinder.lookRange = 999;
             targetFinder.allowTargetLoss = false;
             targetFinder.lookCone = 180;
-            var component8 = VoidTowerDeathProjectile.GetComponent<ProjectileSteerTowardTarget>();
-            component8.rotationSpeed = 720f;
+            var towerSteerTowardTarget = VoidTowerDeathProjectile.GetComponent<ProjectileSteerTowardTarget>();
+            towerSteerTowardTarget.rotationSpeed = 720f;
             ContentAddition.AddProjectile(VoidTowerDeathProjectile);
 
             // A copy of the gold titan's boss drop table, so changes do not touch the original.
@@ -239,27 +239,27 @@ namespace SVoidBarnacle
             UnityEngine.Object.Destroy(SBarnacleBossPrimaryProjectile.GetComponent<SphereCollider>());
             SBarnacleBossPrimaryProjectile.transform.localScale = Vector3.one * 23f;
             SBarnacleBossPrimaryProjectile.GetComponent<ProjectileController>().ghostPrefab = SBarnacleBossPrimaryProjectileGhost;
-            var secondaryProjectile = SBarnacleBossPrimaryProjectile.GetComponent<ProjectileSimple>();
+            var primaryProjectileSimple = SBarnacleBossPrimaryProjectile.GetComponent<ProjectileSimple>();
             // Config values are read once here, so later config changes reach new shots only after
             // CreatePrefabs runs again. Reach is speed times lifetime.
-            secondaryProjectile.lifetime = MainPlugin.primaryDuration.Value;
-            secondaryProjectile.desiredForwardSpeed = MainPlugin.primarySpeed.Value;
+            primaryProjectileSimple.lifetime = MainPlugin.primaryDuration.Value;
+            primaryProjectileSimple.desiredForwardSpeed = MainPlugin.primarySpeed.Value;
             var overlap = SBarnacleBossPrimaryProjectile.AddComponent<ProjectileOverlapDestroy>();
             overlap.damageCoefficient = 1;
             overlap.overlapProcCoefficient = 1;
             // The shot is spent on its first overlapped target.
             overlap.maximumOverlapTargets = 1;
             overlap.impactEffect = Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidBarnacle/VoidBarnacleImpactExplosion.prefab").WaitForCompletion();
-            var targetFinder2 = SBarnacleBossPrimaryProjectile.GetComponent<ProjectileDirectionalTargetFinder>();
-            targetFinder2.lookRange = 300;
-            var hitbox = SBarnacleBossPrimaryProjectile.GetComponent<HitBoxGroup>();
+            var primaryTargetFinder = SBarnacleBossPrimaryProjectile.GetComponent<ProjectileDirectionalTargetFinder>();
+            primaryTargetFinder.lookRange = 300;
+            var primaryHitBoxGroup = SBarnacleBossPrimaryProjectile.GetComponent<HitBoxGroup>();
             // The new HitBox sits on the root, so it shares the root's 23× scale.
-            HitBox boxes = SBarnacleBossPrimaryProjectile.AddComponent<HitBox>();
+            HitBox primaryHitBox = SBarnacleBossPrimaryProjectile.AddComponent<HitBox>();
             // This replaces the group's hitbox list with only the new box, so any boxes the source
             // bullet had no longer hit.
-            hitbox.hitBoxes = new[]
+            primaryHitBoxGroup.hitBoxes = new[]
             {
-                boxes
+                primaryHitBox
             };
             ContentAddition.AddProjectile(SBarnacleBossPrimaryProjectile);
 
@@ -267,16 +267,16 @@ namespace SVoidBarnacle
             MiniBarnacleProjectile = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidBarnacle/VoidBarnacleBullet.prefab").WaitForCompletion(), "MiniBarnacleProjectile");
             UnityEngine.Object.Destroy(MiniBarnacleProjectile.GetComponent<ProjectileImpactExplosion>());
             UnityEngine.Object.Destroy(MiniBarnacleProjectile.GetComponent<SphereCollider>());
-            var overlap2 = MiniBarnacleProjectile.AddComponent<ProjectileOverlapDestroy>();
-            overlap2.damageCoefficient = 1;
-            overlap2.overlapProcCoefficient = 1;
-            overlap2.maximumOverlapTargets = 1;
-            overlap2.impactEffect = Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidBarnacle/VoidBarnacleImpactExplosion.prefab").WaitForCompletion();
-            var hitbox2 = MiniBarnacleProjectile.GetComponent<HitBoxGroup>();
-            HitBox box2 = MiniBarnacleProjectile.AddComponent<HitBox>();
-            hitbox2.hitBoxes = new[]
+            var miniOverlap = MiniBarnacleProjectile.AddComponent<ProjectileOverlapDestroy>();
+            miniOverlap.damageCoefficient = 1;
+            miniOverlap.overlapProcCoefficient = 1;
+            miniOverlap.maximumOverlapTargets = 1;
+            miniOverlap.impactEffect = Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidBarnacle/VoidBarnacleImpactExplosion.prefab").WaitForCompletion();
+            var miniHitBoxGroup = MiniBarnacleProjectile.GetComponent<HitBoxGroup>();
+            HitBox miniHitBox = MiniBarnacleProjectile.AddComponent<HitBox>();
+            miniHitBoxGroup.hitBoxes = new[]
             {
-                box2
+                miniHitBox
             };
             // Only lifetime is changed; speed stays as the copied bullet had it.
             MiniBarnacleProjectile.GetComponent<ProjectileSimple>().lifetime = 12;
@@ -284,14 +284,14 @@ namespace SVoidBarnacle
 
             //SBarnacleBossPrimaryMuzzleEffect
             SBarnacleBossPrimaryMuzzleEffect = PrefabAPI.InstantiateClone(Addressables.LoadAssetAsync<GameObject>("RoR2/DLC1/VoidBarnacle/VoidBarnacleMuzzleflash.prefab").WaitForCompletion(), "SBarnacleBossPrimaryMuzzleEffect", false);
-            ParticleSystemRenderer[] component3 = SBarnacleBossPrimaryMuzzleEffect.GetComponentsInChildren<ParticleSystemRenderer>();
-            for (int i = 0; i < component3.Length; i++)
+            ParticleSystemRenderer[] muzzleRenderers = SBarnacleBossPrimaryMuzzleEffect.GetComponentsInChildren<ParticleSystemRenderer>();
+            for (int i = 0; i < muzzleRenderers.Length; i++)
             {
-                if (component3[i] && component3[i].gameObject)
+                if (muzzleRenderers[i] && muzzleRenderers[i].gameObject)
                 {
                     // Every particle renderer child is scaled the same, keeping the muzzle flash
                     // in proportion.
-                    component3[i].transform.localScale = Vector3.one * 40f;
+                    muzzleRenderers[i].transform.localScale = Vector3.one * 40f;
                 }
             }
             ContentAddition.AddEffect(SBarnacleBossPrimaryMuzzleEffect);
@@ -310,17 +310,17 @@ namespace SVoidBarnacle
 
             // Inactive children are included, and every child is then activated, including ones
             // the source prefab had disabled.
-            Transform[] transform = SBarnacleBossAcidPoolProjectile.GetComponentsInChildren<Transform>(true);
-            for (int i = 0; i < transform.Length; i++)
+            Transform[] acidPoolTransforms = SBarnacleBossAcidPoolProjectile.GetComponentsInChildren<Transform>(true);
+            for (int i = 0; i < acidPoolTransforms.Length; i++)
             {
-                transform[i].gameObject.SetActive(true);
-                if (transform[i] && transform[i].gameObject.name == "FX")
+                acidPoolTransforms[i].gameObject.SetActive(true);
+                if (acidPoolTransforms[i] && acidPoolTransforms[i].gameObject.name == "FX")
                 {
-                    transform[i].localRotation = Quaternion.identity;
+                    acidPoolTransforms[i].localRotation = Quaternion.identity;
                 }
-                if (transform[i] && transform[i].gameObject.name == "Sphere")
+                if (acidPoolTransforms[i] && acidPoolTransforms[i].gameObject.name == "Sphere")
                 {
-                    transform[i].GetComponent<MeshRenderer>().material = Addressables.LoadAssetAsync<Material>("RoR2/Base/Nullifier/matNullifierExplosionAreaIndicatorHard.mat").WaitForCompletion();
+                    acidPoolTransforms[i].GetComponent<MeshRenderer>().material = Addressables.LoadAssetAsync<Material>("RoR2/Base/Nullifier/matNullifierExplosionAreaIndicatorHard.mat").WaitForCompletion();
                 }
             }
             SBarnacleBossAcidPoolProjectile.GetComponentInChildren<Decal>().Material = Addressables.LoadAssetAsync<Material>("RoR2/DLC1/EliteVoid/matVoidInfestorDecal.mat").WaitForCompletion();
