@@ -16,9 +16,9 @@ namespace SVoidBarnacle
 		{
 			using (Stream manifestResourceStream = Assembly.GetExecutingAssembly().GetManifestResourceStream("SVoidBarnacle.SVB.bnk"))
 			{
-				byte[] array = new byte[manifestResourceStream.Length];
-				manifestResourceStream.Read(array, 0, array.Length);
-				SoundBanks.Add(array);
+				byte[] bank = new byte[manifestResourceStream.Length];
+				manifestResourceStream.Read(bank, 0, bank.Length);
+				SoundBanks.Add(bank);
 			}
 		}
 	}

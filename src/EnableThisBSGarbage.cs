@@ -16,7 +16,7 @@ namespace SVoidBarnacle
 
 		private void FixedUpdate()
 		{
-			if (num >= 18)
+			if (activations >= 18)
 			{
 				return;
 			}
@@ -26,13 +26,13 @@ namespace SVoidBarnacle
 				if (!transform.gameObject.activeInHierarchy)
 				{
 					transform.gameObject.SetActive(true);
-					num++;
+					activations++;
 				}
 			}
 		}
 
 		private Transform[] transforms;
 
-		private int num = 0;
+		private int activations = 0;
 	}
 }

@@ -29,8 +29,8 @@ namespace SVoidBarnacle
 			stopwatch += Time.fixedDeltaTime;
 			if (stopwatch >= 0.25f)
 			{
-				HurtBox[] array = search.RefreshCandidates().FilterCandidatesByHurtBoxTeam(mask).OrderCandidatesByDistance().FilterCandidatesByDistinctHurtBoxEntities().GetHurtBoxes();
-				foreach (HurtBox hurtBox in array)
+				HurtBox[] hurtBoxes = search.RefreshCandidates().FilterCandidatesByHurtBoxTeam(mask).OrderCandidatesByDistance().FilterCandidatesByDistinctHurtBoxEntities().GetHurtBoxes();
+				foreach (HurtBox hurtBox in hurtBoxes)
 				{
 					// Force is applied only on the server.
 					if (hurtBox.healthComponent && NetworkServer.active)

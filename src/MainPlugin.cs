@@ -491,15 +491,15 @@ namespace SVoidBarnacle
             charBody.baseArmor = baseArmor.Value;
             charBody.levelArmor = lvlArmor.Value;
 
-            HurtBoxGroup HB = null;
+            HurtBoxGroup hurtBoxGroup = null;
 
 
             //set barnacle size and rot
             ModelLocator modelLocator = characterPrefab.GetComponent<ModelLocator>();
 
             // Both checks guard the scale change. If either the locator or the base transform is
-            // missing, the size is never applied and HB stays null, and that null is then handed
-            // to every AddHurtbox call below.
+            // missing, the size is never applied and hurtBoxGroup stays null, and that null is
+            // then handed to every AddHurtbox call below.
             if (modelLocator && modelLocator.modelBaseTransform)
             {
                 // sizeScale comes straight from config and replaces the model base scale. The
@@ -508,7 +508,7 @@ namespace SVoidBarnacle
 
                 if (modelLocator.modelTransform)
                 {
-                    HB = modelLocator.modelTransform.GetComponent<HurtBoxGroup>();
+                    hurtBoxGroup = modelLocator.modelTransform.GetComponent<HurtBoxGroup>();
                 }
 
             }
@@ -521,56 +521,56 @@ namespace SVoidBarnacle
                 // The mouth anchors and extra hurtboxes are only added when the cloned model
                 // exposes a "PortalOrigin" child. Otherwise the boss keeps only the hurtboxes it
                 // was cloned with.
-                var OriginTransform = childLocator.FindChild("PortalOrigin");
-                if (OriginTransform)
+                var portalOrigin = childLocator.FindChild("PortalOrigin");
+                if (portalOrigin)
                 {
                     //Added death Mouth "portals"
                     var spawnDeath1 = new GameObject("mouthSpawn");
-                    spawnDeath1.transform.SetParent(OriginTransform);
+                    spawnDeath1.transform.SetParent(portalOrigin);
                     spawnDeath1.transform.localPosition = new Vector3(0.7263925f, 0.8134336f, 0.2670172f);
 
                     var spawnDeath2 = new GameObject("mouthSpawn");
-                    spawnDeath2.transform.SetParent(OriginTransform);
+                    spawnDeath2.transform.SetParent(portalOrigin);
                     spawnDeath2.transform.localPosition = new Vector3(0.8766145f, 0.8521273f, -0.2129541f);
 
                     var spawnDeath3 = new GameObject("mouthSpawn");
-                    spawnDeath3.transform.SetParent(OriginTransform);
+                    spawnDeath3.transform.SetParent(portalOrigin);
                     spawnDeath3.transform.localPosition = new Vector3(0.316804f, 0.7900192f, -0.7593877f);
 
                     var spawnDeath4 = new GameObject("mouthSpawn");
-                    spawnDeath4.transform.SetParent(OriginTransform);
+                    spawnDeath4.transform.SetParent(portalOrigin);
                     spawnDeath4.transform.localPosition = new Vector3(-0.04176385f, 0.8765186f, -0.9469537f);
 
                     var spawnDeath5 = new GameObject("mouthSpawn");
-                    spawnDeath5.transform.SetParent(OriginTransform);
+                    spawnDeath5.transform.SetParent(portalOrigin);
                     spawnDeath5.transform.localPosition = new Vector3(-0.8041979f, 0.768175f, -0.6256858f);
 
                     var spawnDeath6 = new GameObject("mouthSpawn");
-                    spawnDeath6.transform.SetParent(OriginTransform);
+                    spawnDeath6.transform.SetParent(portalOrigin);
                     spawnDeath6.transform.localPosition = new Vector3(-0.8672175f, 0.5530761f, -0.05212906f);
 
                     var spawnDeath7 = new GameObject("mouthSpawn");
-                    spawnDeath7.transform.SetParent(OriginTransform);
+                    spawnDeath7.transform.SetParent(portalOrigin);
                     spawnDeath7.transform.localPosition = new Vector3(-0.8672175f, 0.7237961f, 0.5526024f);
 
                     var spawnDeath8 = new GameObject("mouthSpawn");
-                    spawnDeath8.transform.SetParent(OriginTransform);
+                    spawnDeath8.transform.SetParent(portalOrigin);
                     spawnDeath8.transform.localPosition = new Vector3(-0.1852553f, 0.509453f, 1.05058f);
 
                     var spawnDeath9 = new GameObject("mouthSpawn");
-                    spawnDeath9.transform.SetParent(OriginTransform);
+                    spawnDeath9.transform.SetParent(portalOrigin);
                     spawnDeath9.transform.localPosition = new Vector3(0.1596387f, 0.7751141f, 0.9639338f);
 
                     // The eight extra hurtboxes all sit at the same local height, spread in a ring
                     // around PortalOrigin. They all report to the same HealthComponent.
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(1.517292f, 0.08211017f, 0.1541981f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(1.207339f, 0.08211017f, 0.9196954f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.04114596f, 0.08211017f, 1.745282f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.912486f, 0.08211017f, 1.26392f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-1.4925f, 0.08211017f, 0.07332218f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.8583502f, 0.08211017f, -1.073158f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.008360859f, 0.08211017f, -1.555371f));
-                    Utils.AddHurtbox(OriginTransform, HB, characterPrefab.GetComponent<HealthComponent>(), new Vector3(0.881694f, 0.08211017f, -0.9847349f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(1.517292f, 0.08211017f, 0.1541981f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(1.207339f, 0.08211017f, 0.9196954f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.04114596f, 0.08211017f, 1.745282f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.912486f, 0.08211017f, 1.26392f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-1.4925f, 0.08211017f, 0.07332218f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.8583502f, 0.08211017f, -1.073158f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(-0.008360859f, 0.08211017f, -1.555371f));
+                    Utils.AddHurtbox(portalOrigin, hurtBoxGroup, characterPrefab.GetComponent<HealthComponent>(), new Vector3(0.881694f, 0.08211017f, -0.9847349f));
                 }
             }
             

@@ -28,8 +28,8 @@ namespace SVoidBarnacle
             }
             // Unlike GlassPushBehaviour, the origin follows this object.
             search.origin = base.transform.position;
-            HurtBox[] array = search.RefreshCandidates().FilterCandidatesByHurtBoxTeam(mask).FilterCandidatesByDistinctHurtBoxEntities().GetHurtBoxes();
-            foreach (HurtBox hurtBox in array)
+            HurtBox[] hurtBoxes = search.RefreshCandidates().FilterCandidatesByHurtBoxTeam(mask).FilterCandidatesByDistinctHurtBoxEntities().GetHurtBoxes();
+            foreach (HurtBox hurtBox in hurtBoxes)
             {
                 if (hurtBox.healthComponent)
                 {

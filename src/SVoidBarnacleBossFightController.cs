@@ -74,10 +74,10 @@ namespace SVoidBarnacle
 					PickupIndex pickupIndex = PickupIndex.none;
 					// Integer Random.Range excludes its max, so each item is a pearl or the void
 					// crab item with equal odds.
-					int num = UnityEngine.Random.Range(0, 2);
-					if (num != 0)
+					int itemRoll = UnityEngine.Random.Range(0, 2);
+					if (itemRoll != 0)
 					{
-						if (num == 1)
+						if (itemRoll == 1)
 						{
 							pickupIndex = PickupCatalog.FindPickupIndex(DLC1Content.Items.VoidMegaCrabItem.itemIndex);
 						}
@@ -86,26 +86,26 @@ namespace SVoidBarnacle
 					{
 						pickupIndex = PickupCatalog.FindPickupIndex(RoR2Content.Items.ShinyPearl.itemIndex);
 					}
-					Vector3 vector = Vector3.one;
+					Vector3 direction = Vector3.one;
 					// Each droplet is launched along one of four flat directions at a speed of 120
 					// to 339.
-					int num2 = UnityEngine.Random.Range(0, 4);
-					switch (num2)
+					int directionRoll = UnityEngine.Random.Range(0, 4);
+					switch (directionRoll)
 					{
 					case 0:
-						vector = Vector3.forward;
+						direction = Vector3.forward;
 						break;
 					case 1:
-						vector = Vector3.back;
+						direction = Vector3.back;
 						break;
 					case 2:
-						vector = Vector3.right;
+						direction = Vector3.right;
 						break;
 					case 3:
-						vector = Vector3.left;
+						direction = Vector3.left;
 						break;
 					}
-					PickupDropletController.CreatePickupDroplet(pickupIndex, new Vector3(0f, 5f, 0f), vector * UnityEngine.Random.Range(120, 340));
+					PickupDropletController.CreatePickupDroplet(pickupIndex, new Vector3(0f, 5f, 0f), direction * UnityEngine.Random.Range(120, 340));
 				}
 			}
 		}

@@ -18,14 +18,14 @@ namespace SVoidBarnacle
 		{
 			base.transform.position = new Vector3(base.transform.position.x, 8f, base.transform.position.z);
 			base.transform.rotation = Quaternion.identity;
-			ModelLocator component = GetComponent<ModelLocator>();
-			if (component && component.modelTransform)
+			ModelLocator modelLocator = GetComponent<ModelLocator>();
+			if (modelLocator && modelLocator.modelTransform)
 			{
-				component.modelTransform.GetComponent<MeshFilter>().mesh = Utils.FindInMeshByName("Shrine");
+				modelLocator.modelTransform.GetComponent<MeshFilter>().mesh = Utils.FindInMeshByName("Shrine");
 				// Stops the locator from driving the model transform, so the fixed 270° X rotation
 				// below stays in effect.
-				component.autoUpdateModelTransform = false;
-				component.modelTransform.localRotation = Quaternion.Euler(270f, 0f, 0f);
+				modelLocator.autoUpdateModelTransform = false;
+				modelLocator.modelTransform.localRotation = Quaternion.Euler(270f, 0f, 0f);
 			}
 			if (NetworkServer.active)
 			{

@@ -178,15 +178,15 @@ namespace SVoidBarnacle
 
         internal static GameObject FindInActiveObjectByName(string name)
         {
-            var meshes = Resources.FindObjectsOfTypeAll<Transform>();
-            for (int i = 0; i < meshes.Length; i++)
+            var transforms = Resources.FindObjectsOfTypeAll<Transform>();
+            for (int i = 0; i < transforms.Length; i++)
             {
                 // Skips objects that carry any hide flag. Returns the first visible match or null.
-                if (meshes[i].hideFlags == HideFlags.None)
+                if (transforms[i].hideFlags == HideFlags.None)
                 {
-                    if (meshes[i].name == name)
+                    if (transforms[i].name == name)
                     {
-                        return meshes[i].gameObject;
+                        return transforms[i].gameObject;
                     }
                 }
             }
@@ -272,14 +272,14 @@ namespace SVoidBarnacle
         {
             // Like FindInActiveObjectByName, this skips objects with hide flags and returns the
             // first name match or null.
-            var meshes = Resources.FindObjectsOfTypeAll<Material>();
-            for (int i = 0; i < meshes.Length; i++)
+            var materials = Resources.FindObjectsOfTypeAll<Material>();
+            for (int i = 0; i < materials.Length; i++)
             {
-                if (meshes[i].hideFlags == HideFlags.None)
+                if (materials[i].hideFlags == HideFlags.None)
                 {
-                    if (meshes[i].name == name)
+                    if (materials[i].name == name)
                     {
-                        return meshes[i];
+                        return materials[i];
                     }
                 }
             }
