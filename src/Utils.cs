@@ -113,9 +113,7 @@ namespace SVoidBarnacle
                         maxDistance = maxDistance,
                         position = position
                     };
-                    DirectorSpawnRequest request = new DirectorSpawnRequest(spawnCard, place, randomState);
-
-                    return request;
+                    return new DirectorSpawnRequest(spawnCard, place, randomState);
                 }
                 else if (charCard)
                 {
@@ -141,8 +139,7 @@ namespace SVoidBarnacle
             if (texture)
             {
                 // Uses the whole texture with the pivot at its centre.
-                var sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
-                return sprite;
+                return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
             }
             return null;
         }
