@@ -461,8 +461,6 @@ namespace SVoidBarnacle
          
          
 
-            // The comment explains the reason: with infinite 1 HP invulnerability, damage over
-            // time would not proc unless resistance reached 100%.
             characterPrefab.AddComponent<BossInvincibilityRemover>(); //need this for DoT-ing as infinite 1hp won't proc unless 100% resist.
 
             //setting character body
